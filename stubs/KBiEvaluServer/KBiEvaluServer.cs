@@ -22,8 +22,7 @@ namespace KBiEvaluServer
 
         static void Main(string[] args)
         {
-            Abrir(args[0]);
-            Console.WriteLine("KBiEvaluServer en net.tcp://127.0.0.1:" + args[0] + "/IKBiEvaluWCF");
+            Console.WriteLine("KBiEvaluServer en " + Abrir(args[0]).Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 
