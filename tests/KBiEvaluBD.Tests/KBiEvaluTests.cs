@@ -133,6 +133,12 @@ namespace KBiEvaluBD.Tests
 
             servidor.ActualizarSalidas("KBiEvalu");
             Assert.True(Registrado("ActualizarSalidas: salida de KBiEvalu por reconexion en "));
+
+            Assert.Equal(1, Login("", out datos, out error));
+            host.Abort();
+            host = KBiEvaluService.Abrir(puerto);
+            var rechazo = Assert.Throws<COMException>(() => servidor.EjecutarSQL(new object[] { "SELECT 3" }, out datos, out error));
+            Assert.Equal("Usuario vacio", rechazo.Message);
         }
 
         [Fact]
