@@ -287,14 +287,14 @@ namespace KBiEvaluBD
                 p_data_out = 0;
                 p_txtError = e.Message;
 
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
 
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {

@@ -58,6 +58,9 @@ namespace KBiEvaluBD.Tests
 
             Assert.Equal(0, Login("ana", out datos, out error));
             Assert.Equal(new object[] { "ana" }, datos);
+
+            host.Abort();
+            Assert.Equal(1, Login("ana", out datos, out error));
         }
 
         [Fact]
