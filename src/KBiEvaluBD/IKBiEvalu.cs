@@ -7,7 +7,7 @@ namespace KBiEvaluBD
     [Guid("C252B392-7481-41A1-9810-FC21FFB4318C")]
     public interface IKBiEvalu
     {    
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

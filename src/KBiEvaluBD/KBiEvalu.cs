@@ -16,8 +16,8 @@ namespace KBiEvaluBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_Servidor;
+        string g_Puerto;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KBiEvalu()
@@ -26,7 +26,7 @@ namespace KBiEvaluBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
@@ -254,12 +254,12 @@ namespace KBiEvaluBD
         }
         #endregion
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = pStServidor;
+            g_Puerto = pStPuerto;
 
-            var cliente = new ServiceWrapper<ServiceReference.IKBiEvaluWCF>(valueA, valueB);
+            var cliente = new ServiceWrapper<ServiceReference.IKBiEvaluWCF>(pStServidor, pStPuerto);
 
             com = cliente.Channel;
         }
