@@ -271,9 +271,8 @@ namespace KBiEvaluBD
             {
                 g_data_in = p_data_in;
 
-                object[] pDataIN = (object[])p_data_in;
                 object[] pDataOUT;
-                int result = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return result;
 
@@ -392,9 +391,8 @@ namespace KBiEvaluBD
         {
             try
             {
-                object[] pDataIN = (object[])pArrPrograma;
                 object[] _pDataOUT;
-                com.BuscarPathProgramaArreglo(pDataIN, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
                 pDataOUT = _pDataOUT;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -417,12 +415,9 @@ namespace KBiEvaluBD
 
         public int GenerarRMT(object pDataIN)
         {
-            int returnValue;
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                returnValue = com.GenerarRMT(_pDataIN);
-                return returnValue;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -446,8 +441,7 @@ namespace KBiEvaluBD
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                com.AsignaEmpresa(_pDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -469,15 +463,12 @@ namespace KBiEvaluBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] _pDataIN;
             object[] _pDataOUT;
             int _Result;
 
             try
             {
-                _pDataIN = (object[])pDataIN;
-
-                _Result = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                _Result = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
 
                 return _Result;
@@ -490,18 +481,14 @@ namespace KBiEvaluBD
             {
                 InicializaServer();
 
-                _pDataIN = (object[])pDataIN;
-
-                _Result = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                _Result = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return _Result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                _pDataIN = (object[])pDataIN;
-
-                _Result = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                _Result = com.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
 
                 return _Result;
