@@ -79,7 +79,7 @@ namespace KBiEvaluBD
 
             object[] args;
 
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 args = (object[])Params;
             }
